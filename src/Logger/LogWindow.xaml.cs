@@ -1,7 +1,6 @@
 using Autodesk.iLogic.Common.Utility;
 using Autodesk.iLogic.Core.LogWrapper;
 using Autodesk.iLogic.CommonUI.UI;
-using Autodesk.iLogic.UI.RuleEdit;
 using Autodesk.iLogic.UI.Utility;
 using Autodesk.iLogic.UI.Themes;
 using System;
@@ -15,13 +14,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using Autodesk.iLogic.CommonUI.Windows;
 using Microsoft.Win32;
 using Autodesk.iLogic.CommonUI.UI;
 using Autodesk.iLogic.UI.Logger.Resources;
-using Autodesk.iLogic.UI.Envision;
-using Autodesk.iLogic.CommonUI.Themes;
-using Autodesk.iLogic.CommonUI.Theme.ExtendedColorPalette;
 
 namespace Autodesk.iLogic.UI.Logger
 {
@@ -178,7 +173,7 @@ namespace Autodesk.iLogic.UI.Logger
 		protected override void OnSourceInitialized(EventArgs e)
 		{
 			base.OnSourceInitialized(e);
-			_keyboardHook = new WpfWindowKeyboardHook(this, enabled:true);
+			_keyboardHook = new WpfWindowKeyboardHook(this, consumeF1:true);
 			_handle = _keyboardHook.Handle;
 		}
 

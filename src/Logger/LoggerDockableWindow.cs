@@ -168,7 +168,7 @@ namespace Autodesk.iLogic.UI.Logger
 
                 // Starts in step with the container; after that, the Show and Hide handlers keep
                 // it updated.
-                _logWindow.SetContainerIsVisible(visible: container.Visible);
+                _logWindow.SetContainerIsVisible(isVisible: container.Visible);
             }
         }
 

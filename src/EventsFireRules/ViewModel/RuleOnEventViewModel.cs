@@ -44,12 +44,10 @@ namespace Autodesk.iLogic.UI.EventsFireRules.ViewModel
         internal void MoveAfterOtherPosition(BaseRuleOnEventViewModel otherRuleBase)
         {
             RulesOnEventViewModel otherParentRuleOnEvent = otherRuleBase.Parent;
-            // The index is read before this rule is removed. If both rules share a parent and this
-            // one sits above the target, the removal moves the target up one, so the rule lands
-            // one slot past it: with this at 0 and the target at 2, removal leaves the target at 1
-            // and the insert goes to 3.
-            int newIndex = otherParentRuleOnEvent.IndexOf(otherRuleBase);
+            // The index is read after this rule is removed, since the removal moves the target up
+            // one when both rules share a parent and this one sits above it.
             parent.RemoveRule(this);
+            int newIndex = otherParentRuleOnEvent.IndexOf(otherRuleBase);
             otherParentRuleOnEvent.InsertRule(newIndex + 1, this);
         }
         #endregion MoveAfterOtherPosition

@@ -93,7 +93,7 @@ namespace Autodesk.iLogic.UI.Logger.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rules.NET iLogic Logger.
+        ///   Looks up a localized string similar to Rule Logger.
         /// </summary>
         public static string LoggerWindowName {
             get {
