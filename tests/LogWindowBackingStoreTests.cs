@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Autodesk.iLogic.Core.LogWrapper;
@@ -8,6 +9,8 @@ namespace RulesUi.Tests
 {
     public class LogWindowBackingStoreTests
     {
+        private static readonly string StoreFolder = Path.Combine(Path.GetTempPath(), "_iLogicLogStore");
+
         [Fact]
         public void SpoolsMessagesReadsRangesAndSavesThroughTheSaveAsEvent()
         {
@@ -34,6 +37,29 @@ namespace RulesUi.Tests
             Assert.Equal("message 5", File.ReadAllLines(savedByEvent)[5]);
             File.Delete(savedByEvent);
             File.Delete(savedDirectly);
+        }
+
+        [Fact]
+        public void RemovesStaleFilesKeepsShortNamesAndCleansUpOnDispose()
+        {
+            Directory.CreateDirectory(StoreFolder);
+            string stale = Path.Combine(StoreFolder, Guid.NewGuid() + ".txt");
+            string shortNamed = Path.Combine(StoreFolder, "kept.txt");
+            File.WriteAllText(stale, "old");
+            File.WriteAllText(shortNamed, "mine");
+            string notSaved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
+
+            var store = new LogWindowBackingStore();
+            string ownFile = Assert.Single(Directory.GetFiles(StoreFolder, "*.txt"), f => f != shortNamed);
+            Assert.False(File.Exists(stale));
+
+            store.Dispose();
+            LoggerFactory.LogControl.SaveLogAs(notSaved);
+
+            Assert.True(File.Exists(shortNamed));
+            Assert.False(File.Exists(ownFile));
+            Assert.False(File.Exists(notSaved));
+            File.Delete(shortNamed);
         }
     }
 }

@@ -81,7 +81,14 @@ namespace Autodesk.iLogic.UI.Logger
         private static DockableWindow? _dockableWindow;
         
         
-        private static LogWindow? _logWindow;
+        // Held as object so that this class loads where WPF is absent (the tests run under Mono);
+        // a field of a window type would make the runtime load WPF with the class.
+        private static object? _logWindowContent;
+        private static LogWindow? _logWindow
+        {
+            get => (LogWindow?)_logWindowContent;
+            set => _logWindowContent = value;
+        }
             
         public delegate bool ShouldBeVisible(string internalName);
             
