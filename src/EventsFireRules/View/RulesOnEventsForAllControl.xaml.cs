@@ -118,13 +118,15 @@ public partial class RulesOnEventsForAllControl
 
     private void DropTreeDragOver(object sender, DragEventArgs e)
     {
-        // Ctrl turns the drag into a copy; otherwise it is a move. Only applies when the source
-        // allowed Copy, which every drag started here does.
+        // Ctrl turns the drag into a copy; otherwise it is a move. Files from outside are only
+        // ever added, so they are always a copy. Only applies when the source allowed Copy, which
+        // every drag started here does.
         if ((e.AllowedEffects & DragDropEffects.Copy) == DragDropEffects.Copy)
         {
             if (DraggedDataIsUsable(e))
             {
-                if (e.KeyStates.HasFlag(DragDropKeyStates.ControlKey))
+                if (e.KeyStates.HasFlag(DragDropKeyStates.ControlKey)
+                    || e.Data.GetDataPresent(DataFormats.FileDrop))
                 {
                     e.Effects = DragDropEffects.Copy;
                 }
@@ -143,15 +145,16 @@ public partial class RulesOnEventsForAllControl
     }
 
     /// <summary>
-    /// Accepts only the rule types dragged from these trees; file-drop data is not listed, so a
-    /// drag carrying only files is refused on enter and over.
+    /// Accepts the rule types dragged from these trees and file-drop data from outside; the drop
+    /// handler keeps only the files that pass the rule-name check.
     /// </summary>
     private bool DraggedDataIsUsable(DragEventArgs e)
     {
         if (e.Data.GetDataPresent(typeof(RuleOnEventViewModel))
             || e.Data.GetDataPresent(typeof(InheritedRuleOnEventViewModel))
             || e.Data.GetDataPresent(typeof(RuleInDocument))
-            || e.Data.GetDataPresent(typeof(ExternalRule)))
+            || e.Data.GetDataPresent(typeof(ExternalRule))
+            || e.Data.GetDataPresent(DataFormats.FileDrop))
         {
             return true;
         }
@@ -292,6 +295,9 @@ public partial class RulesOnEventsForAllControl
         }
         else if (e.Data.GetDataPresent(DataFormats.FileDrop))
         {
+            // The files are added, not moved: a move would tell the source to delete them.
+            e.Effects = DragDropEffects.Copy;
+
             // Each valid file is added in its own call, so several files dropped on one rule each
             // go in right after that rule.
             foreach (string droppedFilename in ValidFilenames(e))
