@@ -20,9 +20,9 @@ namespace Autodesk.iLogic.UI.Logger
                     do
                     {
                         if (VisualTreeHelper.GetChildrenCount(child) > 0)
-                            child = VisualTreeHelper.GetChild(child as Visual, 0);
+                            child = VisualTreeHelper.GetChild(child, 0);
                         else
-                            return null!;
+                            return null;
                     } while (!(child is ScrollViewer));
                     _scrollViewer = (ScrollViewer)child;
                 }

@@ -15,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using Autodesk.iLogic.CommonUI.UI;
 using Autodesk.iLogic.UI.Logger.Resources;
 
 namespace Autodesk.iLogic.UI.Logger
@@ -363,10 +362,10 @@ namespace Autodesk.iLogic.UI.Logger
 		}
 
 		/// <summary>
-		/// Chooses the cheaper path by counting lines touched. m1 lines would be prepended and m2
-		/// trimmed from the end. If that exceeds the size of the new window, rebuilding from
-		/// scratch is cheaper. Example: start 40,000, end 59,000, target 0. Then m1 = 40,000 and m2
-		/// = 40,000, which exceeds 19,000, so the window is replaced.
+		/// Chooses the cheaper path by counting lines touched: lines that would be prepended plus
+		/// lines trimmed from the end. If that exceeds the size of the new window, rebuilding from
+		/// scratch is cheaper. Example: start 40,000, end 59,000, target 0. Then 40,000 lines are
+		/// added and 40,000 removed, which exceeds 19,000, so the window is replaced.
 		/// </summary>
 		private void PrependBlockOptimized(int newStartLine)
 		{
@@ -376,9 +375,9 @@ namespace Autodesk.iLogic.UI.Logger
 				{
 					int newEndLine = GetNewEndLine(newStartLine);
 
-					int m1 = _startLine - newStartLine;
-					int m2 = _endLine - newEndLine;
-					if (m1 + m2 > newEndLine - newStartLine)
+					int addedLineCount = _startLine - newStartLine;
+					int removedLineCount = _endLine - newEndLine;
+					if (addedLineCount + removedLineCount > newEndLine - newStartLine)
 					{
 						ReplaceForBlock(newStartLine, newEndLine);
 					}
@@ -446,11 +445,11 @@ namespace Autodesk.iLogic.UI.Logger
 			{
 				int newStartLine = GetNewStartLine(newEndLine);
 
-				// Mirror of PrependBlockOptimized: m1 lines appended plus m2 trimmed from the
+				// Mirror of PrependBlockOptimized: lines appended plus lines trimmed from the
 				// front, compared with the size of a full rebuild.
-				int m1 = newEndLine - _endLine;
-				int m2 = newStartLine - _startLine;
-				if (m1 + m2 > newEndLine - newStartLine)
+				int addedLineCount = newEndLine - _endLine;
+				int removedLineCount = newStartLine - _startLine;
+				if (addedLineCount + removedLineCount > newEndLine - newStartLine)
 				{
 					ReplaceForBlock(newStartLine, newEndLine);
 				}
@@ -483,8 +482,7 @@ namespace Autodesk.iLogic.UI.Logger
 
 		private void AppendMessage(string message)
 		{
-			Run run = new Run(message);
-			_paragraph.Inlines.Add(run);
+			_paragraph.Inlines.Add(new Run(message));
 			_paragraph.Inlines.Add(new LineBreak());
 			_endLine++;
 		}
@@ -575,8 +573,7 @@ namespace Autodesk.iLogic.UI.Logger
 				DefaultExt = ".txt",
 				Filter = LoggerResources.SaveLogTextFilter
 			};
-			bool? result = dlg.ShowDialog();
-			if (result.GetValueOrDefault())
+			if (dlg.ShowDialog() == true)
 			{
 				string filename = dlg.FileName;
 				if (!string.IsNullOrWhiteSpace(filename))

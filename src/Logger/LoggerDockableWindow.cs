@@ -8,7 +8,7 @@ namespace Autodesk.iLogic.UI.Logger
 
     /// <summary>
     /// Provide management for creation and setup of a dockable window that will 
-    /// the logger
+    /// host the logger
     /// </summary>
     public static partial class LoggerDockableWindow
     {
