@@ -60,7 +60,7 @@ namespace Autodesk.iLogic.UI.EventsFireRules.View
 			WpfUtil.SetFont(this, fontName, fontSize);
 			settings.LoadSettingsToWindow(this);
 
-			// Develop the tab key that we are supposed to have selected initially.
+			// Work out the tab to select initially.
 			if (!_selectedTabIndex.HasValue)
 				_selectedTabIndex = this.tabControl1.Items.Count - 1;
 

@@ -60,14 +60,14 @@ public partial class RulesOnEventsForAllControl
         if (e.LeftButton == MouseButtonState.Pressed)
         {
             Point endPoint = e.GetPosition(null);
-            Vector edragVector = startPoint - endPoint;
+            Vector dragVector = startPoint - endPoint;
 
             // A drag starts only once the pointer has moved the system minimum distance on either
             // axis; smaller moves stay ordinary clicks.
-            if (Math.Abs(edragVector.X) >= SystemParameters.MinimumHorizontalDragDistance
-                || Math.Abs(edragVector.Y) >= SystemParameters.MinimumVerticalDragDistance)
+            if (Math.Abs(dragVector.X) >= SystemParameters.MinimumHorizontalDragDistance
+                || Math.Abs(dragVector.Y) >= SystemParameters.MinimumVerticalDragDistance)
             {
-                if (sender is TreeView tree == false
+                if (sender is not TreeView
                     || _mouseDownItem == null)
                 {
                     return;
@@ -77,18 +77,15 @@ public partial class RulesOnEventsForAllControl
                 // three sources apart by this type.
                 if (_mouseDownItem.DataContext is RuleOnEventViewModel ruleOnEvent)
                 {
-                    var dragData = new DataObject(ruleOnEvent);
-                    DoDragDrop(_mouseDownItem, dragData);
+                    DoDragDrop(_mouseDownItem, new DataObject(ruleOnEvent));
                 }
                 else if (_mouseDownItem.DataContext is RuleInDocument internalRule)
                 {
-                    var dragData = new DataObject(internalRule);
-                    DoDragDrop(_mouseDownItem, dragData);
+                    DoDragDrop(_mouseDownItem, new DataObject(internalRule));
                 }
                 else if (_mouseDownItem.DataContext is ExternalRule externalRule)
                 {
-                    var dragData = new DataObject(externalRule);
-                    DoDragDrop(_mouseDownItem, dragData);
+                    DoDragDrop(_mouseDownItem, new DataObject(externalRule));
                 }
             }
         }
@@ -189,7 +186,7 @@ public partial class RulesOnEventsForAllControl
     {
         // Finds the tree item under the drop point. A drop on empty tree space has no item and is
         // ignored.
-        TreeViewItem treeViewItem = Autodesk.iLogic.UI.Utility.WpfUtil.FindAncestor<TreeViewItem>(
+        TreeViewItem treeViewItem = WpfUtil.FindAncestor<TreeViewItem>(
             (DependencyObject)e.OriginalSource);
 
         if (treeViewItem == null)
@@ -350,8 +347,7 @@ public partial class RulesOnEventsForAllControl
 
         // A new connector is made for each open; with no bound view model it has no rule connector
         // and does nothing.
-        RuleEditorConnector ruleEditorConnector = new RuleEditorConnector(DataContext as RulesOnEventsViewModel);
-        ruleEditorConnector.EditRule(rule);
+        new RuleEditorConnector(DataContext as RulesOnEventsViewModel).EditRule(rule);
     }
 
     private void inDocumentRulesSourceTree_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -363,8 +359,7 @@ public partial class RulesOnEventsForAllControl
             return;
         }
 
-        RuleEditorConnector ruleEditorConnector = new RuleEditorConnector(DataContext as RulesOnEventsViewModel);
-        ruleEditorConnector.EditRule(rule);
+        new RuleEditorConnector(DataContext as RulesOnEventsViewModel).EditRule(rule);
     }
 
     private void externalRulesSourceTree_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -376,8 +371,7 @@ public partial class RulesOnEventsForAllControl
             return;
         }
 
-        RuleEditorConnector ruleEditorConnector = new RuleEditorConnector(DataContext as RulesOnEventsViewModel);
-        ruleEditorConnector.EditRule(externalRule);
+        new RuleEditorConnector(DataContext as RulesOnEventsViewModel).EditRule(externalRule);
     }
 
     private void LaunchConfigButton_OnClick(object sender, RoutedEventArgs e)
@@ -424,18 +418,15 @@ public partial class RulesOnEventsForAllControl
     {
         if (GetSelectedRule<BaseRuleOnEventViewModel>(sender) is { } rule)
         {
-            RuleEditorConnector ruleEditorConnector = new RuleEditorConnector(DataContext as RulesOnEventsViewModel);
-            ruleEditorConnector.EditRule(rule);
+            new RuleEditorConnector(DataContext as RulesOnEventsViewModel).EditRule(rule);
         }
         else if (GetSelectedRule<RuleInDocument>(sender) is { } ruleInDocument)
         {
-            RuleEditorConnector ruleEditorConnector = new RuleEditorConnector(DataContext as RulesOnEventsViewModel);
-            ruleEditorConnector.EditRule(ruleInDocument);
+            new RuleEditorConnector(DataContext as RulesOnEventsViewModel).EditRule(ruleInDocument);
         }
         else if (GetSelectedRule<ExternalRule>(sender) is { } externalRule)
         {
-            RuleEditorConnector ruleEditorConnector = new RuleEditorConnector(DataContext as RulesOnEventsViewModel);
-            ruleEditorConnector.EditRule(externalRule);
+            new RuleEditorConnector(DataContext as RulesOnEventsViewModel).EditRule(externalRule);
         }
     }
 

@@ -27,7 +27,7 @@ namespace Autodesk.iLogic.UI.EventsFireRules.ViewModel
         /// Item2 is true if any writable document type reported a change. Types without write
         /// permission are skipped completely, so they are neither saved nor counted.
         /// </summary>
-        internal System.Tuple<GlobalRulesOnEvents, bool> BackToModel()
+        internal Tuple<GlobalRulesOnEvents, bool> BackToModel()
         {
             GlobalRulesOnEvents globalRulesModel = new GlobalRulesOnEvents();
 
@@ -51,7 +51,7 @@ namespace Autodesk.iLogic.UI.EventsFireRules.ViewModel
                     }
                 }
             }
-            return new System.Tuple<GlobalRulesOnEvents, bool>(globalRulesModel, rulesChanged);
+            return new Tuple<GlobalRulesOnEvents, bool>(globalRulesModel, rulesChanged);
         }
         #endregion BackToModel
 

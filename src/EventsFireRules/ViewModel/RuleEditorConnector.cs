@@ -19,11 +19,11 @@ namespace Autodesk.iLogic.UI.EventsFireRules.ViewModel
         /// With a null view model the connector stays null, and every EditRule call below becomes a
         /// no-op.
         /// </summary>
-        internal RuleEditorConnector(RulesOnEventsViewModel rvm)
+        internal RuleEditorConnector(RulesOnEventsViewModel rulesOnEventsViewModel)
         {
-            if (rvm != null)
+            if (rulesOnEventsViewModel != null)
             {
-                ruleConnector = rvm.RuleConnector;
+                ruleConnector = rulesOnEventsViewModel.RuleConnector;
             }
         }
         #endregion Constructor

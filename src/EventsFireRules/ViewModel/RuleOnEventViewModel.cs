@@ -66,16 +66,14 @@ namespace Autodesk.iLogic.UI.EventsFireRules.ViewModel
         {
             RulesOnEventViewModel otherParentRuleOnEvent = otherRuleBase.Parent;
             int newIndex = otherParentRuleOnEvent.IndexOf(otherRuleBase);
-            RuleOnEventViewModel newAlias = DeepCopy();
-            otherParentRuleOnEvent.InsertRule(newIndex + 1, newAlias);
+            otherParentRuleOnEvent.InsertRule(newIndex + 1, DeepCopy());
         }
         #endregion CopyAfterOtherPosition
 
         #region CopyToOtherParent
         internal void CopyToOtherParent(RulesOnEventViewModel otherParent)
         {
-            RuleOnEventViewModel newAlias = DeepCopy();
-            otherParent.InsertRule(0, newAlias);
+            otherParent.InsertRule(0, DeepCopy());
         }
         #endregion CopyToOtherParent
     }
