@@ -16,8 +16,7 @@ namespace Autodesk.iLogic.UI.Utility
         public static Image ImageFromBitmap(System.Drawing.Bitmap bitmap)
         {
             // The returned Image has a null Source when conversion fails; see ToBitmapSource.
-            var bmpImageSource = ToBitmapSource(bitmap);
-            return new Image { Source = bmpImageSource };
+            return new Image { Source = ToBitmapSource(bitmap) };
         }
         /// <summary>
         /// Converts the specified bitmap to image source.
@@ -30,14 +29,14 @@ namespace Autodesk.iLogic.UI.Utility
         /// </returns>
         public static BitmapSource ToBitmapSource(this System.Drawing.Bitmap source)
         {
-            BitmapSource bitSrc = null!;
+            BitmapSource bitmapSource = null!;
             // GetHbitmap creates a GDI bitmap owned by the caller; the finally block deletes it
             // whether or not conversion succeeds.
-            IntPtr ip = source.GetHbitmap();
+            IntPtr hBitmap = source.GetHbitmap();
             try
             {
-                bitSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    ip,
+                bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
                     IntPtr.Zero,
                     Int32Rect.Empty,
                     BitmapSizeOptions.FromEmptyOptions());
@@ -45,14 +44,14 @@ namespace Autodesk.iLogic.UI.Utility
             catch (Win32Exception)
             {
                 // A Win32Exception yields null, so callers must handle a null result.
-                bitSrc = null!;
+                bitmapSource = null!;
             }
             finally
             {
-                NativeMethods.DeleteObject(ip);
+                NativeMethods.DeleteObject(hBitmap);
             }
 
-            return bitSrc;
+            return bitmapSource;
         }
     }
 }

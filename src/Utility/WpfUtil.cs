@@ -22,9 +22,9 @@ namespace Autodesk.iLogic.UI.Utility
             do
             {
                 // The starting element itself is returned when it already matches T.
-                if (current is T)
+                if (current is T match)
                 {
-                    return (T)current;
+                    return match;
                 }
                 current = VisualTreeHelper.GetParent(current);
             }
